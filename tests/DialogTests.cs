@@ -135,6 +135,21 @@ namespace Tests
         }
 
         [Fact]
+        public void OkAsksThePageToSave()
+        {
+            using (ModalDialog dlg = Open(Gen2WebView.GetWindow(NewEntry(new ELOIXWrapper(IxUrl)))))
+            {
+                Send(dlg, "{\"msg\":{\"type\":\"MESSAGE\",\"name\":\"ISVALID\",\"data\":{\"value\":true}}}");
+                Ok(dlg).PerformClick();
+                string script = Core(dlg).ExecutedScripts.Single();
+                using (var stream = typeof(Gen2WebView).Assembly.GetManifestResourceStream("ECMCommander.UI.WebView.Gen2.WebView.JavaScript.JSFormSaved.js"))
+                    Assert.Equal(new System.IO.StreamReader(stream).ReadToEnd(), script);
+                Assert.Contains("name: 'SAVED'", script);
+                Assert.True(dlg.Visible);
+            }
+        }
+
+        [Fact]
         public void CancelClosesAtOnce()
         {
             ModalDialog dlg = Open(Gen2WebView.GetWindow(NewEntry(new ELOIXWrapper(IxUrl))));
