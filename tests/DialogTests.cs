@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using ECMCommander.UI.WebView.Gen2;
+using ECMCommander.UI.WebView.Gen2.Communication;
 using ECMCommander.UI.WebView.Gen2.WebView;
 using EloixClient.IndexServer;
 using Microsoft.Web.WebView2.Core;
@@ -110,6 +111,7 @@ namespace Tests
                 JObject sent = JObject.Parse(script.Substring(prefix.Length, script.Length - prefix.Length - 2));
                 Assert.Equal("DMS_DESKTOP", (string)sent["referenceId"]);
                 Assert.Equal("INIT", (string)sent["msg"]["name"]);
+                Assert.Equal(ApplicationObject.GetJavaClientInfo().Name, (string)sent["msg"]["meta"]["appInfo"]["application"]["name"]);
                 Assert.Equal("Invoice", (string)sent["msg"]["data"]["sord"]["name"]);
                 Assert.Equal("42", (string)sent["msg"]["data"]["value"]["aspects.G1.amount"]);
             }

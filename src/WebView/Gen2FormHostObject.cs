@@ -151,6 +151,8 @@ namespace ECMCommander.UI.WebView.Gen2.WebView
                 parentCommand.Msg = new Message();
                 parentCommand.Msg.Type = "MESSAGE";
                 parentCommand.Msg.Name = "INIT";
+                parentCommand.Msg.Meta = new MetaObject();
+                parentCommand.Msg.Meta.AppInfo.Application = ApplicationObject.GetJavaClientInfo();
 
                 if (m_sord==null)
                 {
