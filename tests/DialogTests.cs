@@ -115,6 +115,14 @@ namespace Tests
                 Assert.Equal("Invoice", (string)sent["msg"]["data"]["sord"]["name"]);
                 Assert.Equal("42", (string)sent["msg"]["data"]["value"]["aspects.G1.amount"]);
             }
+
+            // A trigger dialog has no entry: newEntry creates one.
+            ECMCommander.Interfaces.AppEngine.IXWrapper = new ELOIXWrapper(IxUrl);
+            using (ModalDialog dlg = Open(Gen2WebView.GetWindow(triggerId: "T7")))
+            {
+                Send(dlg, "{\"msg\":{\"name\":\"newEntry\"}}");
+                Assert.Contains("\"name\": \"INIT\"", Core(dlg).ExecutedScripts.Single());
+            }
         }
 
         [Fact]

@@ -156,8 +156,9 @@ namespace ECMCommander.UI.WebView.Gen2.WebView
 
                 if (m_sord==null)
                 {
-                    // new entry so need to create document in repo
-                    EditInfo ed = m_ixWrapper.IndexServer.createDoc(null, m_sord.maskName, null, EditInfoC.mbSord);
+                    // new entry so need to create document in repo; with no entry there is no mask
+                    // to ask for, so the index server's default mask is used
+                    EditInfo ed = m_ixWrapper.IndexServer.createDoc(null, null, null, EditInfoC.mbSord);
 
                     m_sord = ed.sord; 
 
