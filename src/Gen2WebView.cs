@@ -172,9 +172,10 @@ namespace ECMCommander.UI.WebView.Gen2
             }
             catch (Exception ex)
             {
-                // Any failure here leaves the dialog showing an empty view; it is only written to
-                // debug output.
+                // Any failure here leaves the dialog showing an empty view; it is written to debug
+                // output and shown to the user.
                 Debug.Print("LoadNode error: " + ex.ToString());
+                MessageBox.Show(this, ex.Message);
             }
 
 
