@@ -50,7 +50,7 @@ namespace ECMCommander.UI.WebView.Gen2.Communication
 
                         foreach (var dictItem in dict)
                         {
-                            string key = $"aspects." + guid + "." + dictItem.Key;
+                            string key = MessageConstants.PREFIX_ASPECTS + guid + "." + dictItem.Key;
 
                             string val = null;
 

@@ -149,8 +149,8 @@ namespace ECMCommander.UI.WebView.Gen2.WebView
                 parentCommand.Type = "message";
 
                 parentCommand.Msg = new Message();
-                parentCommand.Msg.Type = "MESSAGE";
-                parentCommand.Msg.Name = "INIT";
+                parentCommand.Msg.Type = Message.TYPE_MESSAGE;
+                parentCommand.Msg.Name = Message.NAME_INIT;
                 parentCommand.Msg.Meta = new MetaObject();
                 parentCommand.Msg.Meta.AppInfo.Application = ApplicationObject.GetJavaClientInfo();
 
@@ -182,7 +182,7 @@ namespace ECMCommander.UI.WebView.Gen2.WebView
                 if (container.Msg != null)
                 {
                     // A missing "value" counts as invalid and disables OK.
-                    if (container.Msg.Name == "ISVALID")
+                    if (container.Msg.Name == Message.NAME_ISVALID)
                     {
                         bool isValid = false;
                         if (container.Msg.Data.ContainsKey("value"))
@@ -194,11 +194,11 @@ namespace ECMCommander.UI.WebView.Gen2.WebView
                         Console.WriteLine(isValid);
 
                     }
-                    else if (container.Msg.Name == "DIRTY")
+                    else if (container.Msg.Name == Message.NAME_DIRTY)
                     {
                         Console.WriteLine("Dirty message");
                     }
-                    else if (container.Msg.Name == "SAVED")
+                    else if (container.Msg.Name == Message.NAME_SAVED)
                     {
                         if (container.Msg.Data.ContainsKey("value"))
                         {
@@ -219,7 +219,7 @@ namespace ECMCommander.UI.WebView.Gen2.WebView
                         }
                         System.Diagnostics.Debug.WriteLine("Saved message");
                     }
-                    else if (container.Msg.Name == "DONE")
+                    else if (container.Msg.Name == Message.NAME_DONE)
                     {
                         System.Diagnostics.Debug.WriteLine("Done Message");
                     }
