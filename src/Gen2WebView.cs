@@ -32,7 +32,7 @@ namespace ECMCommander.UI.WebView.Gen2
         /// Set when a load was requested before the WebView2 core existed; the
         /// initialization-completed handler then runs the load.
         /// </summary>
-        private bool m_payload = false;
+        private bool m_loadPending = false;
         private bool m_isInitted = false;
 
         public Gen2WebView()
@@ -103,17 +103,17 @@ namespace ECMCommander.UI.WebView.Gen2
         /// <summary>
         /// The load is re-posted through BeginInvoke so that it runs on the UI thread.
         /// </summary>
-        private void webView22_CoreWebView2InitializationCompleted(object sender, CoreWebView2InitializationCompletedEventArgs e)
+        private void M_webView_CoreWebView2InitializationCompleted(object sender, CoreWebView2InitializationCompletedEventArgs e)
         {
             m_isWebView2Loaded = true;
-            if (m_payload)
+            if (m_loadPending)
             {
                 this.BeginInvoke(new MethodInvoker(() =>
                 {
                     // update on UI thread
                     LoadCore();
                 }));
-                m_payload = false;
+                m_loadPending = false;
             }
         }
 
@@ -126,10 +126,10 @@ namespace ECMCommander.UI.WebView.Gen2
                 if (ixWrapper == null)
                     ixWrapper = ECMCommander.Interfaces.AppEngine.IXWrapper; // Must be a new repnode. Assign to main connection
 
-                IXURLBuilder urlBuilds = new IXURLBuilder(ixWrapper.Config.IndexServerURL);
-                string cookieHostUrl = urlBuilds.GetIXWebHost();
-                string cookieHostUri = urlBuilds.GetIXWebAppUri();
-                string webAppUrl = urlBuilds.GetIXWebAppUrl();
+                IXURLBuilder ixUrlBuilder = new IXURLBuilder(ixWrapper.Config.IndexServerURL);
+                string cookieDomain = ixUrlBuilder.GetIXWebHost();
+                string cookiePath = ixUrlBuilder.GetIXWebAppUri();
+                string webAppUrl = ixUrlBuilder.GetIXWebAppUrl();
 
                 WFUrlBuilder.WFUrlBuilder urlBuilder = new WFUrlBuilder.WFUrlBuilder(webAppUrl);
                 string webUrl = null;
@@ -162,9 +162,9 @@ namespace ECMCommander.UI.WebView.Gen2
                 m_webView.CoreWebView2.AddScriptToExecuteOnDocumentCreatedAsync("window.external = chrome.webview.hostObjects.external;");
                 m_webView.CoreWebView2.AddScriptToExecuteOnDocumentCreatedAsync("window.javaclient = chrome.webview.hostObjects.external;");
                 m_webView.CoreWebView2.AddScriptToExecuteOnDocumentCreatedAsync(Gen2JavaScript.JS_START_HANDSHAKE);
-                CoreWebView2Cookie sessionCookie = w.CoreWebView2.CookieManager.CreateCookie("JSESSIONID", sessionId, cookieHostUrl, cookieHostUri);
+                CoreWebView2Cookie sessionCookie = w.CoreWebView2.CookieManager.CreateCookie("JSESSIONID", sessionId, cookieDomain, cookiePath);
                 sessionCookie.IsHttpOnly = true;
-                sessionCookie.IsSecure = urlBuilds.IsSecure();
+                sessionCookie.IsSecure = ixUrlBuilder.IsSecure();
 
                 w.CoreWebView2.CookieManager.AddOrUpdateCookie(sessionCookie);
                 m_webView.CoreWebView2.DOMContentLoaded += CoreWebView2_DOMContentLoaded;
@@ -200,8 +200,8 @@ namespace ECMCommander.UI.WebView.Gen2
         {
             if (!m_isWebView2Loaded)
             {
-                m_payload = true;
-                m_webView.CoreWebView2InitializationCompleted += webView22_CoreWebView2InitializationCompleted;
+                m_loadPending = true;
+                m_webView.CoreWebView2InitializationCompleted += M_webView_CoreWebView2InitializationCompleted;
                 m_webView.EnsureCoreWebView2Async(null, null);
             }
             else
