@@ -37,14 +37,12 @@ namespace ECMCommander.UI.WebView.Gen2
 
         public static WebView2Wrapper NewWinForms()
         {
-            WebView2Wrapper wrp = new WebView2Wrapper(new WebView2());
-            return wrp;
+            return new WebView2Wrapper(new WebView2());
         }
 
         public static WebView2Wrapper NewWPF()
         {
-            WebView2Wrapper wrp = new WebView2Wrapper(new Microsoft.Web.WebView2.Wpf.WebView2());
-            return wrp;
+            return new WebView2Wrapper(new Microsoft.Web.WebView2.Wpf.WebView2());
         }
 
         /// <summary>

@@ -27,14 +27,12 @@ namespace ECMCommander.UI.WebView.Gen2.HelperObjects
         }
         public string GetIXWebAppUri()
         {
-            Uri result = new Uri(GetIXWebAppUrl());
-            return result.PathAndQuery;
+            return new Uri(GetIXWebAppUrl()).PathAndQuery;
         }
 
         public string GetIXWebHost()
         {
-            Uri result = new Uri(GetIXWebAppUrl());
-            return result.Host;
+            return new Uri(GetIXWebAppUrl()).Host;
         }
 
         public bool IsSecure()

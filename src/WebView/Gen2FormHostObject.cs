@@ -84,19 +84,17 @@ namespace ECMCommander.UI.WebView.Gen2.WebView
                 {
                     object sordValue = null;
 
-                    string sordKey = item.Key.Substring(MessageConstants.PREFIX_ASPECTS.Length);
-                    if (value is JObject)
+                    string sordKey = key.Substring(MessageConstants.PREFIX_ASPECTS.Length);
+                    if (value is JObject valObj)
                     {
-                        JObject valObj = (JObject)value;
                         if (valObj.ContainsKey("value"))
                         {
                             sordValue = valObj["value"];
 
                         }
                     }
-                    else if (value is JArray)
+                    else if (value is JArray sordValueArray)
                     {
-                        JArray sordValueArray = (JArray)value;
                         for (int i = 0; i < sordValueArray.Count; i++)
                         {
                             if (sordValueArray[i] is JObject childObj)
